@@ -106,7 +106,7 @@ public static class Juego
 
 	static bool Pulsar<T>(Action<T> clic)
 	{
-		T destino = Engine.Objects.Select(o => o.GetComponent<T>()).FirstOrDefault(c => c != null);
+		T destino = Engine.Find<T>();
 		if (destino == null)
 			return false;
 		Engine.Run(() => clic(destino));

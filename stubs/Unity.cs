@@ -71,7 +71,7 @@ namespace UnityEngine
 
 	public class Camera : Component
 	{
-		public static Camera main => Engine.Objects.Select(o => o.GetComponent<Camera>()).FirstOrDefault(c => c != null);
+		public static Camera main => Engine.Find<Camera>();
 	}
 
 	public class ParticleEmitter : Component
@@ -186,6 +186,9 @@ namespace UnityEngine
 				if (Pending.Remove(due))
 					Run(due.run);
 		}
+
+		/// <summary>The first component of type T in the scene.</summary>
+		public static T Find<T>() => Objects.Select(o => o.GetComponent<T>()).FirstOrDefault(c => c != null);
 
 		internal static void Resume(MonoBehaviour owner, IEnumerator routine)
 		{
